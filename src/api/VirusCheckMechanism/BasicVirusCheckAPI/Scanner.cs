@@ -1,0 +1,8 @@
+namespace BasicVirusCheckAPI
+{
+    public enum BasicScanResultCode
+    {
+        GOOD = 0,            
+        NOTMONITORED = 1,
+    }
+}
