@@ -30,7 +30,7 @@ namespace BasicVirusCheckAPI
         /// <summary>
         /// The _config file
         /// </summary>
-        private string _configFile = Environment.GetEnvironmentVariable("ProgramData") + CONFIGURATION_FILE_NAME;
+        private string _configFile = Path.Combine(Environment.GetEnvironmentVariable("ProgramData"), CONFIGURATION_FILE_NAME);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="InternetConnect" /> class.
