@@ -302,8 +302,8 @@ namespace BasicVirusCheckAPI
             try
             {
                 var logPath = Path.Combine(_logFolder, LogFile);
-                string logConstructionName = _logBuffer.ToString();
-                if (logConstructionName.Contains("___________________________________________APPLICATION STARTED__________________________________________________"))
+                string bufferedLog = _logBuffer.ToString();
+                if (bufferedLog.Contains("___________________________________________APPLICATION STARTED__________________________________________________"))
                 {
 
                     for (int i = 0; i < 5; i++)
