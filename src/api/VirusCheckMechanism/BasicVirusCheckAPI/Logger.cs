@@ -241,7 +241,7 @@ namespace BasicVirusCheckAPI
         {
             IntPtr path;
 
-            if (SHGetKnownFolderPath(rfid, (uint)0, IntPtr.Zero, out path) == 0)
+            if (SHGetKnownFolderPath(rfid, 0, IntPtr.Zero, out path) == 0)
             {
                 string strPath = Marshal.PtrToStringUni(path);
                 Marshal.FreeCoTaskMem(path);
